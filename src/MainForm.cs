@@ -109,6 +109,14 @@ namespace MonitorBright
         }
 
         /// <summary />
+        private void txtOpacity_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
+        {
+            // Mono hands keys to the open menu first, which takes Return as a click
+            if (e.KeyCode == Keys.Return)
+                e.IsInputKey = true;
+        }
+
+        /// <summary />
         private void colorToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
             using (ColorDialog dlg = new ColorDialog())
@@ -188,6 +196,7 @@ namespace MonitorBright
             contextMenuStrip1.Name = "contextMenuStrip1";
             contextMenuStrip1.Size = new Size(161, 99);
             contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(contextMenuStrip1_Opening);
+            contextMenuStrip1.PreviewKeyDown += new PreviewKeyDownEventHandler(txtOpacity_PreviewKeyDown);
             // 
             // txtOpacity
             // 
@@ -195,6 +204,7 @@ namespace MonitorBright
             txtOpacity.Size = new Size(100, 21);
             txtOpacity.ToolTipText = "0..100% Press Enter to confirm";
             txtOpacity.KeyDown += new KeyEventHandler(txtOpacity_KeyDown);
+            txtOpacity.TextBox.PreviewKeyDown += new PreviewKeyDownEventHandler(txtOpacity_PreviewKeyDown);
             // 
             // toolStripSeparator1
             // 
