@@ -85,9 +85,10 @@ namespace MonitorBright
                 double i_val;
                 if (double.TryParse(val.Trim(), out i_val))
                 {
-                    // The range is inclusive, and the setting is saved only after this check
-                    // passes.
-                    if(i_val < 0 || i_val > 100)
+                    // 100 is out of range too: at Opacity 1 Windows Forms drops the layered style,
+                    // and the layer would hide the desktop. The setting is saved only after this
+                    // check passes.
+                    if(i_val < 0 || i_val >= 100)
                     {
                         MessageBox.Show("Value out of range (0..100)");
                         return;

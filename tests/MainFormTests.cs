@@ -126,7 +126,7 @@ public class MainFormTests : IDisposable
     [Fact]
     public void WrongOpacityShowsMessageAndChangesNothing()
     {
-        foreach (string text in new[] { "abc", "150" })
+        foreach (string text in new[] { "abc", "150", "100" })
         {
             Assert.Equal(1, ClickOkInBoxes(() => TypeInBox(text)));
             Assert.Equal(0.25, form.Opacity, 2);
