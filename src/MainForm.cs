@@ -40,7 +40,7 @@ namespace MonitorBright
         /// </summary>
         protected override CreateParams CreateParams
         {
-            // Code group #2). Add WS_EX_TRANSPARENT window style which causes window always transparent
+            // Add WS_EX_TRANSPARENT window style which causes window always transparent
             [SecurityPermissionAttribute(SecurityAction.LinkDemand, UnmanagedCode = true)]
             get
             {
@@ -154,7 +154,7 @@ namespace MonitorBright
             notifyIcon1.Visible = true;
         }
 
-        // Code group #3). Rerun the GC after the Form is shown to collect objects unreachable 
+        // Rerun the GC after the Form is shown to collect objects unreachable 
         // by previously activated form(s) which are closed (and destoyed) before this form. This action 
         // reduces the number of surviving generation 1 objects for memory efficiency.
         /// <summary />
@@ -229,7 +229,6 @@ namespace MonitorBright
             // MainForm
             // 
             ClientSize = new System.Drawing.Size(292, 271);
-            // Code group #1) 
             // Sets the form to its full screen size covering whole desktop and hiding the window borders
             FormBorderStyle = FormBorderStyle.None;
             Name = "MainForm";
